@@ -239,8 +239,8 @@ internal sealed class UpdateForm : Form
         Image? old = _statusIcon.Image;
         _statusIcon.Image = kind switch
         {
-            UpdateIcon.Check => MakeCheckImage(32),
-            UpdateIcon.Warning => SystemIcons.Error.ToBitmap(),
+            UpdateIcon.CheckMark => MakeCheckImage(32),
+            UpdateIcon.Error => SystemIcons.Error.ToBitmap(),
             _ => SystemIcons.Information.ToBitmap(),
         };
         old?.Dispose();
@@ -299,7 +299,7 @@ internal sealed class UpdateForm : Form
             Log.Error("Versiecontrole mislukt", ex);
             if (!IsDisposed)
             {
-                SetIcon(UpdateIcon.Warning);
+                SetIcon(UpdateIcon.Error);
                 _message.Text = "Er is een onverwachte fout opgetreden.";
                 SetProgress(0, marquee: false);
             }
@@ -316,7 +316,7 @@ internal sealed class UpdateForm : Form
         SetProgress(0, marquee: false);
         SetIcon(result.Icon);
         _message.Text = result.Message.Replace("\r\n", "\n");
-        bool available = result.Kind == UpdateKind.Available;
+        bool available = result.Kind == UpdateKind.Download;
         // The Settings button depends on this word appearing in the message text. If the wording
         // changes, the button no longer appears.
         bool needsSettings = result.Kind == UpdateKind.Error
@@ -361,7 +361,7 @@ internal sealed class UpdateForm : Form
     private async Task DownloadAsync()
     {
         // Also guards against a click that arrives before the button state has caught up.
-        if (_result is null || _result.Kind != UpdateKind.Available || _busy) return;
+        if (_result is null || _result.Kind != UpdateKind.Download || _busy) return;
 
         SetBusy(true);
         SetButtons(false, false, false);
@@ -403,7 +403,7 @@ internal sealed class UpdateForm : Form
             Log.Error("Update downloaden mislukt", ex);
             if (!IsDisposed)
             {
-                SetIcon(UpdateIcon.Warning);
+                SetIcon(UpdateIcon.Error);
                 _message.Text = $"Het downloaden of starten van het installatieprogramma is mislukt:\n{ex.Message}";
                 SetProgress(0, marquee: false);
                 SetButtons(download: true, changelog: true, settings: false);
@@ -425,7 +425,7 @@ internal sealed class UpdateForm : Form
 
         if (answer != DialogResult.Yes)
         {
-            SetIcon(UpdateIcon.Check);
+            SetIcon(UpdateIcon.CheckMark);
             _message.Text = "Het installatieprogramma is niet gestart. Je vindt het hier (klik om de map te openen):";
             _folderLink.Text = path;
             // The click handler reads the path from Tag, not from the displayed text.
@@ -443,7 +443,7 @@ internal sealed class UpdateForm : Form
         catch (Exception ex) when (ex is System.ComponentModel.Win32Exception or InvalidOperationException)
         {
             Log.Error("Installatieprogramma starten mislukt", ex);
-            SetIcon(UpdateIcon.Warning);
+            SetIcon(UpdateIcon.Error);
             _message.Text = $"Het downloaden of starten van het installatieprogramma is mislukt:\n{ex.Message}";
             SetButtons(download: true, changelog: true, settings: false);
             return;

@@ -109,7 +109,7 @@ public sealed class UpdateClient : IDisposable
             .ConfigureAwait(false);
 
         if (!response.IsSuccessStatusCode)
-            throw new HttpRequestException(Teksten.HttpStatus((int)response.StatusCode), null, response.StatusCode);
+            throw new HttpRequestException(Teksten.HttpStatus((int)response.StatusCode));
         if ((response.Content.Headers.ContentType?.MediaType ?? "").StartsWith("text/", StringComparison.OrdinalIgnoreCase))
             throw new InvalidDataException(Teksten.UpdateDownloadIsTekst);
 
@@ -120,8 +120,8 @@ public sealed class UpdateClient : IDisposable
         var path = Path.Combine(tempFolder, fileName);
         try
         {
-            await using (var source = await response.Content.ReadAsStreamAsync(ct).ConfigureAwait(false))
-            await using (var target = new FileStream(path, FileMode.Create, FileAccess.Write, FileShare.None))
+            using (var source = await response.Content.ReadAsStreamAsync(ct).ConfigureAwait(false))
+            using (var target = new FileStream(path, FileMode.Create, FileAccess.Write, FileShare.None))
             {
                 var buffer = new byte[81920];
                 long done = 0;
