@@ -226,7 +226,8 @@ internal sealed class SettingsForm : Form
                 lines.Add(string.Format(UiText.SkinBy, skin.Author));
             if (skin.Description.Length > 0)
                 lines.Add(skin.Description);
-            lines.Add("");
+            if (lines.Count > 0)
+                lines.Add("");
             lines.Add(UiText.SkinNote);
             lines.Add(ReadNote(info.Folder));
             _skinInfo.Text = string.Join(Environment.NewLine, lines);
