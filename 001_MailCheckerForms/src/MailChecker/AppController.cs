@@ -23,9 +23,6 @@ internal sealed class AppController : IDisposable
     private readonly UpdateClient _updates;
     private bool _checking;
 
-    /// <summary>The sentence of the last failed check, or null.</summary>
-    private string? _error;
-
     public AppController(SettingsStore store, ServerConfig config, string builtInSkinsRoot, HttpMessageHandler? handler = null)
     {
         _store = store;
@@ -34,7 +31,6 @@ internal sealed class AppController : IDisposable
         _mail = new MailCheckerClient(config, handler);
         _updates = new UpdateClient(config, handler);
         ReloadSkin();
-        UpdateStatus(DateTime.Now);
     }
 
     public AppSettings Settings { get; private set; }
@@ -47,7 +43,7 @@ internal sealed class AppController : IDisposable
     public DateTime NextCheckAt { get; private set; } = DateTime.MaxValue;
 
     /// <summary>De volledige foutmelding van de laatste mislukte controle, of null.</summary>
-    public string? LastError => _error;
+    public string? LastError { get; private set; }
 
     /// <summary>De skin, de instellingen of wat het venster toont is veranderd.</summary>
     public event EventHandler? Changed;
@@ -83,7 +79,7 @@ internal sealed class AppController : IDisposable
         changed.Normalize();
         Settings = changed;
         SaveSettings();
-        if (changed.CheckIntervalMinutes != old.CheckIntervalMinutes && _error is null && Settings.IsLinked)
+        if (changed.CheckIntervalMinutes != old.CheckIntervalMinutes && LastError is null && Settings.IsLinked)
             NextCheckAt = DateTime.Now.AddMinutes(changed.CheckIntervalMinutes);
         if (!string.Equals(changed.SkinName, old.SkinName, StringComparison.OrdinalIgnoreCase))
             ReloadSkin();
@@ -122,9 +118,8 @@ internal sealed class AppController : IDisposable
             Settings.UserName = result.UserName;
             Settings.DeviceName = Environment.MachineName;
             SaveSettings();
-            _error = null;
+            LastError = null;
             NextCheckAt = DateTime.Now;
-            UpdateStatus(DateTime.Now);
             OnChanged();
         }
         return result;
@@ -149,7 +144,6 @@ internal sealed class AppController : IDisposable
             return;
         }
         _checking = true;
-        UpdateStatus(DateTime.Now);
         OnChanged();
         CheckResult result;
         try
@@ -164,14 +158,13 @@ internal sealed class AppController : IDisposable
         if (result.IsOk)
         {
             var previous = State.Unread;
-            _error = null;
+            LastError = null;
             State.Unread = result.Unread;
             State.HasMessage = result.HasMessage;
             State.Subject = result.Subject;
             State.Sender = result.Sender;
             State.Date = result.Date;
             NextCheckAt = DateTime.Now.AddMinutes(Settings.CheckIntervalMinutes);
-            UpdateStatus(DateTime.Now);
             OnChanged();
             if (result.Unread > previous)
                 NewMessages?.Invoke(result.Unread - previous);
@@ -184,9 +177,8 @@ internal sealed class AppController : IDisposable
         }
         else
         {
-            _error = result.Message;
+            LastError = result.Message;
             NextCheckAt = DateTime.Now + RetryDelay;
-            UpdateStatus(DateTime.Now);
             OnChanged();
         }
     }
@@ -197,11 +189,11 @@ internal sealed class AppController : IDisposable
         var left = NextCheckAt - now;
         var countdown = left <= TimeSpan.Zero ? "0:00" : $"{(int)left.TotalMinutes}:{left.Seconds:00}";
         State.StatusClickable = !Settings.IsLinked;
-        State.StatusIsError = Settings.IsLinked && !_checking && _error is not null;
+        State.StatusIsError = Settings.IsLinked && !_checking && LastError is not null;
         State.Status = !Settings.IsLinked ? UiText.NotLinkedClick
             : _checking ? UiText.Checking
-            : _error is null ? string.Format(UiText.NextCheckIn, countdown)
-            : (_error is Teksten.GeenVerbinding or Teksten.TijdOverschreden or Teksten.HttpsFout
+            : LastError is null ? string.Format(UiText.NextCheckIn, countdown)
+            : (LastError is Teksten.GeenVerbinding or Teksten.TijdOverschreden or Teksten.HttpsFout
                 ? UiText.NoConnection
                 : UiText.ErrorShort) + ", " + string.Format(UiText.RetryIn, countdown);
     }
@@ -221,15 +213,19 @@ internal sealed class AppController : IDisposable
         Settings.UserName = "";
         Settings.DeviceName = "";
         SaveSettings();
-        _error = null;
+        LastError = null;
         NextCheckAt = DateTime.MaxValue;
         State.Unread = 0;
         State.HasMessage = false;
-        UpdateStatus(DateTime.Now);
         OnChanged();
     }
 
-    private void OnChanged() => Changed?.Invoke(this, EventArgs.Empty);
+    /// <summary>Brings the status line up to date, then tells the window.</summary>
+    private void OnChanged()
+    {
+        UpdateStatus(DateTime.Now);
+        Changed?.Invoke(this, EventArgs.Empty);
+    }
 
     public void Dispose()
     {
