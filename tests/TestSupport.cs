@@ -44,7 +44,7 @@ internal sealed class TempFolder : IDisposable
 
 internal static class TestConfig
 {
-    public static MailChecker.Core.ServerConfig Server() => new("http://site.test", 3, 110, "1.1.0", null);
+    public static MailChecker.Core.ServerConfig Server() => new("https://site.test", 3, 110, "1.1.0", null);
 
     /// <summary>The built-in skins as the program ships them beside the exe.</summary>
     public static string BuiltInSkins => System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "skins");

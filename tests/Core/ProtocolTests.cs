@@ -34,7 +34,7 @@ public class ProtocolTests
         Assert.Equal("Anna & Bob", result.UserName);
         var (request, body) = handler.Requests.Single();
         Assert.Equal(HttpMethod.Post, request.Method);
-        Assert.Equal("http://site.test/mailchecker.php", request.RequestUri!.ToString());
+        Assert.Equal("https://site.test/mailchecker.php", request.RequestUri!.ToString());
         Assert.Equal("actie=koppelen&code=X7K2&apparaat=pc", body);
         Assert.StartsWith("Example Portal Mailchecker/1.1.0", request.Headers.UserAgent.ToString());
     }

@@ -20,7 +20,7 @@ public class UpdateClientTests
         Assert.Equal(UpdateKind.Download, result.Kind);
         Assert.Equal(UpdateIcon.Info, result.Icon);
         Assert.Equal("Versie 1.2.0 is er.", result.FirstLine);
-        Assert.Equal("http://site.test/notemplate.php?p=11&progid=3&actie=versiecontrole&versie=110&beta=1",
+        Assert.Equal("https://site.test/notemplate.php?p=11&progid=3&actie=versiecontrole&versie=110&beta=1",
             handler.Requests.Single().Request.RequestUri!.ToString());
     }
 
@@ -98,10 +98,13 @@ public class UpdateClientTests
             Client(Binary(new byte[60_000])).DownloadInstallerAsync("/x.exe", folder, null));
         var status = await Assert.ThrowsAsync<HttpRequestException>(() =>
             Client(new FakeHandler(_ => new HttpResponseMessage(HttpStatusCode.NotFound))).DownloadInstallerAsync("/x.exe", folder, null));
+        var plain = await Assert.ThrowsAsync<InvalidDataException>(() =>
+            Client(Binary(new byte[60_000])).DownloadInstallerAsync("http://site.test/x.exe", folder, null));
 
         Assert.Equal(Teksten.UpdateDownloadIsTekst, text.Message);
         Assert.Equal(Teksten.UpdateDownloadGeenProgramma, noProgram.Message);
         Assert.Equal(Teksten.HttpStatus(404), status.Message);
+        Assert.Equal(Teksten.UpdateGeenDownloadlink, plain.Message);
         Assert.Empty(Directory.GetFiles(folder));
     }
 

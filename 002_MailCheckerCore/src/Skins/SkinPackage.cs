@@ -80,16 +80,16 @@ public static class SkinPackage
         {
             foreach (var entry in zip.Entries)
                 entry.ExtractToFile(Path.Combine(temp, Path.GetFileName(entry.FullName)), true);
-            // The skin is validated before it is moved. If this throws, the finally block removes
+            // The skin is validated before it is copied. If this throws, the finally block removes
             // the temp folder.
             var skin = SkinLoader.Load(temp, false);
             var folderName = store.UniqueFolderName(string.IsNullOrWhiteSpace(skin.Name) ? "Skin" : skin.Name);
             var destination = Path.Combine(store.UserRoot, folderName);
-            Directory.CreateDirectory(store.UserRoot);
-            Directory.Move(temp, destination);
-            // Clearing temp after the move stops the finally block from deleting the imported
-            // skin.
-            temp = "";
+            // The files are copied, not moved: the temp folder may lie on another volume. The
+            // finally block then removes the temp folder.
+            Directory.CreateDirectory(destination);
+            foreach (var file in Directory.GetFiles(temp))
+                File.Copy(file, Path.Combine(destination, Path.GetFileName(file)));
             // Loading again makes FolderPath point at the final destination.
             return SkinLoader.Load(destination, false);
         }

@@ -270,11 +270,12 @@ public static class UpdateParser
         _ => UpdateIcon.Info,
     };
 
-    /// <summary>Resolves the URL against the update service and accepts only http and https.</summary>
+    /// <summary>Resolves the URL against the update service and accepts only https, or http on
+    /// this computer (a test site): the installer is run, so it never comes over an open network.</summary>
     public static Uri? ResolveDownloadUri(string url, Uri baseUri)
     {
         if (string.IsNullOrWhiteSpace(url)) return null;
         if (!Uri.TryCreate(baseUri, url.Trim(), out var resolved)) return null;
-        return resolved.Scheme is "http" or "https" ? resolved : null;
+        return resolved.Scheme == "https" || (resolved.Scheme == "http" && resolved.IsLoopback) ? resolved : null;
     }
 }
