@@ -181,9 +181,11 @@ internal sealed class SkinEditorForm : Form
         var classic = _skin.Toad.Mode == ToadMode.Classic;
         var title = classic ? "Je hebt 2 nieuwe berichten ontvangen." : "Nieuwe berichten";
         var text = classic ? "" : "Je hebt 2 nieuwe berichten ontvangen.\nLaatste: bob - Voorbeeld van een melding";
-        // The open action does nothing, so clicking the preview notification only closes it.
-        var form = new ToadForm(_skin, _assets, title, text, open: () => { });
-        form.FormClosed += (_, _) => form.Dispose();
+        // The open action does nothing, so clicking the preview notification only closes it. It
+        // gets its own images: the editor disposes its set on a new pick and when it closes.
+        var assets = SkinAssets.Load(_skin);
+        var form = new ToadForm(_skin, assets, title, text, open: () => { });
+        form.FormClosed += (_, _) => { form.Dispose(); assets.Dispose(); };
         form.Show();
     }
 

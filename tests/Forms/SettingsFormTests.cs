@@ -123,6 +123,21 @@ public class SettingsFormTests : IDisposable
         Assert.Equal(original, File.ReadAllText(Path.Combine(TestConfig.BuiltInSkins, "Rood", "settings.ini")));
     }
 
+    [Fact]
+    public void TheEditorsNotificationPreviewOutlivesTheEditor()
+    {
+        var skin = _controller.Skins.CreateCopy(_controller.Skins.Load("Klassiek"), "Oud");
+        var editor = new SkinEditorForm(_controller, skin);
+        editor.Show();
+        Find<Button>(editor, "Melding bekijken").PerformClick();
+        using var preview = Application.OpenForms.OfType<ToadForm>().Single();
+        editor.Close();
+
+        Assert.True(editor.IsDisposed);
+        // A disposed image throws on any use, the next repaint too.
+        Assert.Equal(200, All(preview).OfType<PictureBox>().Single().Image.Width);
+    }
+
     private sealed class NoActions : IAppActions
     {
         public void ShowMainWindow() { }
