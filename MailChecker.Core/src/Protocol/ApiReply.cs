@@ -56,7 +56,7 @@ public sealed class ApiReply
         // Code 2 is split into all of its parts; other codes keep the rest as one trimmed part.
         // Code 3 splits at most once, so "3|KOPPELING|a|b" gives ["KOPPELING", "a|b"].
         var parts = code == 2
-            ? (IReadOnlyList<string>)rest.TrimEnd().Split('|')
+            ? rest.TrimEnd().Split('|')
             : new[] { rest.Trim() };
         if (code == 3)
             parts = rest.Trim().Split('|', 2);

@@ -84,7 +84,7 @@ public static class SkinDefaults
 		// The caller's positions tie groups together: the count and label share unreadX/unreadY,
 		// and the header, subject and meta sit 15 px apart below lastX/lastY, e.g. lastY = 100
 		// puts them at 100, 115 and 130.
-		var self = new SkinDefinition
+		return new SkinDefinition
 		{
 			FormatVersion = 1,
 			Name = "Klassiek",
@@ -125,6 +125,5 @@ public static class SkinDefaults
 				Close = new SkinElement { X = 5, Y = 60, Width = 70, Height = 25, FontSize = 12, ButtonStyle = SkinButtonStyle.Windows, Align = TextAlign.Center, Text = "Sluiten" },
 			},
 		};
-		return self;
 	}
 }

@@ -101,7 +101,7 @@ public sealed class SkinElement
 	/// </summary>
 	[Category("Pictogram"), DisplayName("Pictogram")]
 	[Description("Naam (mail, person, refresh, clock, check, close, info, warning, bell, chevron) of een hexadecimale code zoals E715. Leeg = geen pictogram.")]
-	[TypeConverter(typeof(MailChecker.Core.Skins.GlyphNameConverter))]
+	[TypeConverter(typeof(GlyphNameConverter))]
 	public string Icon { get; set; } = "";
 
 	[Category("Pictogram"), DisplayName("Pictogramgrootte (px)")]

@@ -95,7 +95,7 @@ public static class SkinPackage
         }
         finally
         {
-            if (temp.Length > 0 && Directory.Exists(temp))
+            if (Directory.Exists(temp))
                 Directory.Delete(temp, true);
         }
     }
