@@ -210,7 +210,7 @@ internal sealed class ToadForm : Form
     private void BuildClassicControls()
     {
         Control host = this;
-        var el = _skin.Toad;
+        var toad = _skin.Toad;
 
         if (_assets.ToadBackground is not null)
         {
@@ -229,21 +229,21 @@ internal sealed class ToadForm : Form
             host = background;
         }
 
-        var titleLabel = MakeLabel(el.Title, _title);
+        var titleLabel = MakeLabel(toad.Title, _title);
         // Kept so OnTimer can update the text; in the other mode it stays null.
-        _countdown = MakeLabel(el.Text, CountdownText());
+        _countdown = MakeLabel(toad.Text, CountdownText());
 
         var close = new Button
         {
-            Text = el.Close.Text.Length > 0 ? el.Close.Text : "Sluiten",
+            Text = toad.Close.Text.Length > 0 ? toad.Close.Text : "Sluiten",
             Font = FontHelper.Create(
-                el.Close.FontName.Length > 0 ? el.Close.FontName : _skin.FontName,
-                el.Close.FontSize * _scale,
-                el.Close.Bold,
-                el.Close.Italic,
-                el.Close.Underline),
-            Location = new Point((int)Math.Round(el.Close.X * _scale), (int)Math.Round(el.Close.Y * _scale)),
-            Size = new Size((int)Math.Round(el.Close.Width * _scale), (int)Math.Round(el.Close.Height * _scale))
+                toad.Close.FontName.Length > 0 ? toad.Close.FontName : _skin.FontName,
+                toad.Close.FontSize * _scale,
+                toad.Close.Bold,
+                toad.Close.Italic,
+                toad.Close.Underline),
+            Location = new Point((int)Math.Round(toad.Close.X * _scale), (int)Math.Round(toad.Close.Y * _scale)),
+            Size = new Size((int)Math.Round(toad.Close.Width * _scale), (int)Math.Round(toad.Close.Height * _scale))
         };
         close.Parent = host;
         close.Click += (_, _) => Close();
@@ -257,16 +257,15 @@ internal sealed class ToadForm : Form
 
         Label MakeLabel(SkinElement element, string text)
         {
-            var font = FontHelper.Create(
-                element.FontName.Length > 0 ? element.FontName : _skin.FontName,
-                element.FontSize * _scale,
-                element.Bold,
-                element.Italic,
-                element.Underline);
             return new Label
             {
                 Text = text,
-                Font = font,
+                Font = FontHelper.Create(
+                    element.FontName.Length > 0 ? element.FontName : _skin.FontName,
+                    element.FontSize * _scale,
+                    element.Bold,
+                    element.Italic,
+                    element.Underline),
                 AutoSize = false,
                 BackColor = Color.Transparent,
                 ForeColor = SkinRenderer.ElementColor(_skin, element),

@@ -10,9 +10,6 @@ namespace MailChecker.Forms;
 /// </summary>
 internal sealed class UpdateForm : Form
 {
-    /// <summary>
-    /// Set only in ShowResult, and DownloadAsync acts only when it reports an available update.
-    /// </summary>
     private readonly AppController _controller;
     private readonly IAppActions _actions;
     private readonly UpdateCheckResult? _preset;
@@ -21,6 +18,9 @@ internal sealed class UpdateForm : Form
     /// the window is already gone.
     /// </summary>
     private readonly CancellationTokenSource _cts = new();
+    /// <summary>
+    /// Set only in ShowResult, and DownloadAsync acts only when it reports an available update.
+    /// </summary>
     private UpdateCheckResult? _result;
     /// <summary>
     /// While true, SetBusy has disabled the buttons, OnClosing refuses user closes, and CheckAsync

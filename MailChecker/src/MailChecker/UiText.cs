@@ -92,7 +92,7 @@ internal static class UiText
     public const string OneNewMessage = "Je hebt 1 nieuw bericht ontvangen.";
     public const string ManyNewMessages = "Je hebt {0} nieuwe berichten ontvangen.";
 
-    // ToastForm
+    // ToadForm
     public const string ToadTitleOne = "Nieuw bericht";
     public const string ToadTitleMany = "Nieuwe berichten";
     /// <summary>
