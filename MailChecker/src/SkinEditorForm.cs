@@ -183,9 +183,8 @@ internal sealed class SkinEditorForm : Form
         var text = classic ? "" : "Je hebt 2 nieuwe berichten ontvangen.\nLaatste: bob - Voorbeeld van een melding";
         // The open action does nothing, so clicking the preview notification only closes it. It
         // gets its own images: the editor disposes its set on a new pick and when it closes.
-        var assets = SkinAssets.Load(_skin);
-        var form = new ToadForm(_skin, assets, title, text, open: () => { });
-        form.FormClosed += (_, _) => { form.Dispose(); assets.Dispose(); };
+        var form = new ToadForm(_skin, SkinAssets.Load(_skin), title, text, open: () => { });
+        form.FormClosed += (_, _) => form.Dispose();
         form.Show();
     }
 

@@ -23,6 +23,7 @@ internal sealed class ToadForm : Form
     private const int WsExToolWindow = 0x00000080;
 
     private readonly SkinDefinition _skin;
+    /// <summary>Owned by the notification and disposed with it, so a caller hands it a set of its own.</summary>
     private readonly SkinAssets _assets;
     private readonly string _title;
     private readonly string _text;
@@ -281,6 +282,7 @@ internal sealed class ToadForm : Form
         if (disposing)
         {
             _timer.Dispose();
+            _assets.Dispose();
         }
 
         base.Dispose(disposing);
